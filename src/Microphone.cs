@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Microsoft.DirectX.DirectSound;
@@ -151,7 +152,10 @@ static class Microphone
 						// Sidetone is written into a four-block looping buffer. Playback starts
 						// only after the first block has been written, so it never plays an empty
 						// buffer.
-						Butterworth(InBuffer, 10, OutBuffer, LP);
+						if (Settings.Default.LowPassFilter)
+							Butterworth(InBuffer, 10, OutBuffer, LP);
+						else
+							Array.Copy(Data, OutBuffer, Length);
 
 						playbackBuffer.Write(PlayPosition, OutBuffer, LockFlag.None);
 
@@ -254,6 +258,7 @@ static class Microphone
 			bufferSize++;
 
 		AGC = new GainControl(SampleRate, bufferSize / 2);
+		AGC.AutoGain = Settings.Default.AutoGain;
 
 		CaptureBufferDescription CaptureDescr = new CaptureBufferDescription();
 		CaptureDescr.BufferBytes = _bufferPositions * bufferSize;
@@ -309,6 +314,22 @@ static class Microphone
 		Runnable = false;
 		echoThread.Join();
 		echoThread = null;
+	}
+
+	internal static void Start()
+	{
+		captureDevice = new Capture();
+		playbackDevice = new Device();
+
+		MicOutServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		MicOutServerSocket.Bind(new IPEndPoint(IPAddress.Loopback, MicOutPort));
+		MicOutServerSocket.Listen(1);
+		MicOutServerSocket.BeginAccept(OnMicConnect, null);
+
+		skype = new Skype();
+		skype.AttachmentStatus += OnSkypeAttachmentStatus;
+		skype.CallStatus += OnSkypeCallStatus;
+		skype.Attach(Protocol, false);
 	}
 
 	internal static void Stop()
