@@ -135,9 +135,9 @@ class GainControl
 			return 0;
 		}
 		int OutLen = OutBuffer.Length;
-		// Starting one step behind makes the first input sample always emitted. After that, only
+		// Starting one step behind Ofs makes the first input sample always emitted. After that, only
 		// sample I >= NextOut/1024 is kept, which decimates toward 16 kHz.
-		int NextOut = -InInc;
+		int NextOut = Ofs * 1024 - InInc;
 		int Out = 0;
 		for (int I = Ofs; (Out < OutLen) && (I < InLen); I++)
 		{

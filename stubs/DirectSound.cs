@@ -183,6 +183,8 @@ namespace Microsoft.DirectX.DirectSound
 	{
 		readonly int Rate;
 		readonly FileStream Output;
+		// Holds what is written before Play; null once playing.
+		byte[] Held = new byte[0];
 		/// <summary>Hundredths of a decibel, -10000 to 0.</summary>
 		public int Volume;
 
@@ -193,24 +195,33 @@ namespace Microsoft.DirectX.DirectSound
 		}
 
 		/// <summary>
-		/// Appends the 16-bit samples in Data to the playback WAV at the buffer's volume.
+		/// Appends the 16-bit samples in Data to the playback WAV at the buffer's volume. What is
+		/// written before Play sounds when play starts, at the volume set by then.
 		/// </summary>
 		public void Write(int Position, byte[] Data, LockFlag Flag)
 		{
-			if (Output == null)
-				return;
-			double Factor = Math.Pow(10, Volume / 2000.0);
-			byte[] Scaled = new byte[Data.Length];
-			for (int k = 0; k + 1 < Data.Length; k += 2)
+			if (Held != null)
+				Held = (byte[])Data.Clone();
+			else if (Output != null)
 			{
-				short Value = (short)Math.Round((short)(Data[k] | (Data[k + 1] << 8)) * Factor);
-				Scaled[k] = (byte)Value;
-				Scaled[k + 1] = (byte)(Value >> 8);
+				double Factor = Math.Pow(10, Volume / 2000.0);
+				byte[] Scaled = new byte[Data.Length];
+				for (int k = 0; k + 1 < Data.Length; k += 2)
+				{
+					short Value = (short)Math.Round((short)(Data[k] | (Data[k + 1] << 8)) * Factor);
+					Scaled[k] = (byte)Value;
+					Scaled[k + 1] = (byte)(Value >> 8);
+				}
+				Output.Write(Scaled, 0, Scaled.Length);
 			}
-			Output.Write(Scaled, 0, Scaled.Length);
 		}
 
-		public void Play(int Position, BufferPlayFlags Flags) { }
+		public void Play(int Position, BufferPlayFlags Flags)
+		{
+			byte[] Start = Held;
+			Held = null;
+			Write(Position, Start, LockFlag.None);
+		}
 
 		public void Stop() { }
 
