@@ -7,6 +7,8 @@ partial class Options : Form
 	internal Options()
 	{
 		InitializeComponent();
+		// A call may start before the window shows, and CallStart's BeginInvoke needs the handle.
+		CreateHandle();
 		Settings S = Settings.Default;
 		SideTone.Checked = S.SideTone;
 		SideToneVolume.Value = S.SideToneVolume;
