@@ -73,11 +73,17 @@ public class ProgramTests : IDisposable
 	{
 		WriteWav(Mic, 48000, Voice);
 		Microphone.skype.PlaceCall();
-		Thread.Sleep(Voice.Length / 96 + 150);
-		if (During != null)
-			During();
-		Thread.Sleep(Voice.Length / 96 + 150);
-		Microphone.skype.HangUp();
+		try
+		{
+			Thread.Sleep(Voice.Length / 96 + 150);
+			if (During != null)
+				During();
+			Thread.Sleep(Voice.Length / 96 + 150);
+		}
+		finally
+		{
+			Microphone.skype.HangUp();
+		}
 		return ReadWav(Sent);
 	}
 
@@ -109,7 +115,7 @@ public class ProgramTests : IDisposable
 		for (int Round = 0; Round < 2; Round++)
 		{
 			short[] Received = Call(Voice, () => Assert.Equal("In a call", Status()));
-			Assert.StartsWith("No call. Squelched windows:", Status());
+			Assert.StartsWith("No call. Squelched windows: " + GainControl.Squelched + ",", Status());
 			// The quiet start, the first loud windows that it still sets the level for, and the
 			// silence after the voice send nothing: at most 0.5 s at 16.5 kHz arrives.
 			Assert.InRange(Received.Length, 6500, 8300);
