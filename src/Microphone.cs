@@ -179,7 +179,7 @@ static class Microphone
 						// length, and the length it returns is in bytes.
 						int PrunableLength = AGC.Process(InBuffer, 10, Data);
 						if (PrunableLength != 0)
-							outStream.BeginSend(Data, 0, PrunableLength, SocketFlags.None, SendCallback, null);
+							outStream.BeginSend(Data, 0, PrunableLength, SocketFlags.None, SendCallback, outStream);
 					}
 
 					// Saves the last ten samples for the next block's filter history. This must
@@ -227,9 +227,16 @@ static class Microphone
 
 	volatile static Socket MicOutServerSocket;
 
+	// The send's own socket comes in the state: by the time a send completes, the call may have
+	// ended, or the far end may have dropped the port, and neither must end the program.
 	static void SendCallback(IAsyncResult ar)
 	{
-		outStream.EndSend(ar);
+		try
+		{
+			((Socket)ar.AsyncState).EndSend(ar);
+		}
+		catch (SocketException) { }
+		catch (ObjectDisposedException) { }
 	}
 
 	static WaveFormat WFormat()

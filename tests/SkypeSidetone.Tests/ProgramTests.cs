@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -120,6 +121,23 @@ public class ProgramTests : IDisposable
 			// silence after the voice send nothing: at most 0.5 s at 16.5 kHz arrives.
 			Assert.InRange(Received.Length, 6500, 8300);
 			Assert.InRange(Peak(Received), 3000, 32767);
+		}
+		// Run on its own, where a failed send on a pool thread would end it, the program outlives
+		// a far end that drops the port while the voice is sent.
+		Close();
+		using (Process Own = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SkypeSidetone.exe")) { UseShellExecute = false }))
+		{
+			for (int Tries = 0; ; Tries++)
+				try
+				{
+					using (TcpClient Far = new TcpClient())
+						Far.Connect(IPAddress.Loopback, 3755);
+					break;
+				}
+				catch (SocketException) when (Tries < 100) { Thread.Sleep(100); }
+			Thread.Sleep(Voice.Length / 48);
+			Assert.False(Own.HasExited);
+			Own.Kill();
 		}
 	}
 
