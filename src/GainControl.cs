@@ -120,9 +120,10 @@ class GainControl
 				UseGain = Math.Exp((TgtGain_dB - Gain) * db2log);
 				HiCount += UseGain - 1;
 			}
-			// Blends with the previous window's gain to avoid abrupt jumps, then caps it so that
-			// the loudest raw sample cannot clip.
-			UseGain = 0.4 * UseGain + 0.6 * PrevGain;
+			// Blends a sent window's gain with the previous window's to avoid abrupt jumps, then
+			// caps it so that the loudest raw sample cannot clip. A squelched window stays at 0.
+			if (UseGain != 0)
+				UseGain = 0.4 * UseGain + 0.6 * PrevGain;
 			if (UseGain > MaxGain)
 				UseGain = MaxGain;
 			PrevGain = UseGain;
@@ -135,9 +136,9 @@ class GainControl
 			return 0;
 		}
 		int OutLen = OutBuffer.Length;
-		// Starting one step behind Ofs makes the first input sample always emitted. After that, only
-		// sample I >= NextOut/1024 is kept, which decimates toward 16 kHz.
-		int NextOut = Ofs * 1024 - InInc;
+		// Starting at Ofs makes the first input sample always emitted. After that, only sample
+		// I >= NextOut/1024 is kept, which decimates toward 16 kHz.
+		int NextOut = Ofs * 1024;
 		int Out = 0;
 		for (int I = Ofs; (Out < OutLen) && (I < InLen); I++)
 		{
@@ -168,7 +169,13 @@ class GainControl
 				NextOut += InInc;
 			}
 
-			Value = (short)(UseValue);
+			// The gain cap leaves no room for the low-pass's overshoot, so the value is clamped.
+			if (UseValue < -32767)
+				Value = -32767;
+			else if (UseValue > short.MaxValue)
+				Value = short.MaxValue;
+			else
+				Value = (short)(UseValue);
 
 			// Writes 16-bit little-endian PCM. Output is in bytes, so OutBuffer must have at least
 			// two bytes per kept sample.

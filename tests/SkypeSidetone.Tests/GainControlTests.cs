@@ -81,8 +81,12 @@ public class GainControlTests
 		Assert.Equal(In.Skip(10), Out);
 
 		Out = Process(new GainControl(48000, 480) { AutoGain = false }, Window(48000, 1000), 48000, out Bytes);
-		// 480 samples at a step of 2979/1024 make 165 and the first.
-		Assert.InRange(Bytes / 2, 165, 166);
+		// 480 samples at a step of 2979/1024 from the first make 165.
+		Assert.Equal(330, Bytes);
 		Assert.InRange(Peak(Out.Take(Bytes / 2).ToArray()), 900, 1200);
+
+		// The low-pass overshoots a full-scale step; the overshoot is held at the top, not wrapped.
+		Out = Process(new GainControl(48000, 480) { AutoGain = false }, Enumerable.Repeat(short.MaxValue, 490).ToArray(), 48000, out Bytes);
+		Assert.DoesNotContain(Out.Take(Bytes / 2), Value => Value < 0);
 	}
 }
