@@ -125,7 +125,8 @@ public class ProgramTests : IDisposable
 		// Run on its own, where a failed send on a pool thread would end it, the program outlives
 		// a far end that drops the port while the voice is sent.
 		Close();
-		using (Process Own = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SkypeSidetone.exe")) { UseShellExecute = false }))
+		Process Own = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SkypeSidetone.exe")) { UseShellExecute = false });
+		try
 		{
 			for (int Tries = 0; ; Tries++)
 				try
@@ -137,7 +138,11 @@ public class ProgramTests : IDisposable
 				catch (SocketException) when (Tries < 100) { Thread.Sleep(100); }
 			Thread.Sleep(Voice.Length / 48);
 			Assert.False(Own.HasExited);
-			Own.Kill();
+		}
+		finally
+		{
+			if (!Own.HasExited)
+				Own.Kill();
 		}
 	}
 
