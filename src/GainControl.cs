@@ -169,7 +169,7 @@ class GainControl
 				NextOut += InInc;
 			}
 
-			// The gain cap leaves no room for the low-pass's overshoot, so the value is clamped.
+			// The low-pass can overshoot full scale, with or without the gain cap, so the value is clamped.
 			if (UseValue < -32767)
 				Value = -32767;
 			else if (UseValue > short.MaxValue)
