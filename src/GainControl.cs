@@ -261,14 +261,14 @@ class GainControl
 			BufIndex = i - 1;
 			for (BufMax = 1; BufMax < 11; BufMax++)
 			{
-				fIn1 += ((double)Samples[BufIndex]) * YuleCoefs[BufMax];
+				fIn1 += Samples[BufIndex] * YuleCoefs[BufMax];
 				BufIndex--;
 			}
 
 			BufIndex = i - 1;
 			for (BufMax = 11; BufMax < 21; BufMax++)
 			{
-				fIn1 -= ((double)YuleTmp[BufIndex]) * YuleCoefs[BufMax];
+				fIn1 -= YuleTmp[BufIndex] * YuleCoefs[BufMax];
 				BufIndex--;
 			}
 			YuleTmp[i] = fIn1;

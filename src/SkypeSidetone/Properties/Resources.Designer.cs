@@ -36,8 +36,7 @@ namespace SkypeSidetone.Properties
 			{
 				if (object.ReferenceEquals(resourceMan, null))
 				{
-					var Temp = new ResourceManager("SkypeSidetone.Properties.Resources", typeof(Resources).Assembly);
-					resourceMan = Temp;
+					resourceMan = new ResourceManager("SkypeSidetone.Properties.Resources", typeof(Resources).Assembly);
 				}
 				return resourceMan;
 			}
@@ -64,8 +63,7 @@ namespace SkypeSidetone.Properties
 		{
 			get
 			{
-				object Obj = ResourceManager.GetObject("Mic20", resourceCulture);
-				return (Icon)Obj;
+				return (Icon)ResourceManager.GetObject("Mic20", resourceCulture);
 			}
 		}
 
@@ -73,8 +71,7 @@ namespace SkypeSidetone.Properties
 		{
 			get
 			{
-				object Obj = ResourceManager.GetObject("Mike", resourceCulture);
-				return (Icon)Obj;
+				return (Icon)ResourceManager.GetObject("Mike", resourceCulture);
 			}
 		}
 	}
