@@ -136,7 +136,7 @@ static class Microphone
 				{
 					// Each event fires when capture passes the end of block i, so block i can then
 					// be read whole.
-					notificationEvent[i].WaitOne(-1, true);
+					notificationEvent[i].WaitOne(Timeout.Infinite, true);
 
 					byte[] Data = (byte[]) captureBuffer.Read(CapturePosition, typeof(byte), LockFlag.None, bufferSize);
 
@@ -177,9 +177,9 @@ static class Microphone
 					{
 						// Reuses Data as the send buffer. The AGC output never exceeds the input
 						// length, and the length it returns is in bytes.
-						int PrunableLength = AGC.Process(InBuffer, 10, Data);
-						if (PrunableLength != 0)
-							outStream.BeginSend(Data, 0, PrunableLength, SocketFlags.None, SendCallback, outStream);
+						int SendLength = AGC.Process(InBuffer, 10, Data);
+						if (SendLength != 0)
+							outStream.BeginSend(Data, 0, SendLength, SocketFlags.None, SendCallback, outStream);
 					}
 
 					// Saves the last ten samples for the next block's filter history. This must
